@@ -1,0 +1,162 @@
+namespace IOLib.Wrapper
+{
+	using PRT.IO;
+	using Microsoft.VisualC;
+	using System;
+	using System.Runtime;
+	using System.Runtime.InteropServices;
+	using System.Runtime.CompilerServices;
+
+	public partial class USBPort : IDisposable
+	{
+		private unsafe PRT.IO.USBPort* _port;
+		private unsafe PRT.IO.USBPortSettings* _portSettings;
+		private int _bOpened;
+		/// <summary>
+		/// U1 marshals the result as one byte, so native callers get 1 or 0.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool IsOpen()
+		{
+			byte flag;
+			// Any nonzero _bOpened counts as open, not just 1.
+			if (this._bOpened != 0)
+			{
+				flag = 1;
+			}
+			else
+			{
+				flag = 0;
+			}
+			bool flag2 = flag != 0;
+			return flag2;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool IsUsbLPT()
+		{
+			byte flag;
+			// The native check reports true as any nonzero value; this maps it to 1 or 0.
+			if (NativeMethods.IsUsbLpt(this._port) != 0)
+			{
+				flag = 1;
+			}
+			else
+			{
+				flag = 0;
+			}
+			bool flag2 = flag != 0;
+			return flag2;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool ReadData(byte[] buffer, uint offset, uint count, uint[] readedCount)
+		{
+			// The four-argument form always passes false as the fifth argument.
+			bool flag = this.ReadData(buffer, offset, count, readedCount, false);
+			return flag;
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				// Native port and settings are released only on an explicit Dispose; a call with
+				// disposing false frees nothing here.
+				this.ReleaseNative();
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			// The native release has already run, so the finalizer is kept from running for this
+			// object.
+			GC.SuppressFinalize(this);
+		}
+	}
+	public partial class TCPIPPort : IDisposable
+	{
+		private unsafe PRT.IO.TCPIPPort* _port;
+		private unsafe PRT.IO.TCPIPPortSettings* _portSettings;
+		private int _bOpened;
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool IsOpen()
+		{
+			byte flag;
+			if (this._bOpened != 0)
+			{
+				flag = 1;
+			}
+			else
+			{
+				flag = 0;
+			}
+			bool flag2 = (byte)flag != 0;
+			return flag2;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool ReadData(byte[] buffer, uint offset, uint count, uint[] readedCount)
+		{
+			bool flag = this.ReadData(buffer, offset, count, readedCount, false);
+			return flag;
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				this.ReleaseNative();
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+    public partial class LPTPort : IDisposable
+    {
+            private unsafe PRT.IO.LPTPort* _port;
+		    private unsafe PRT.IO.LPTPortSettings* _portSettings;
+            private int _bOpened;
+		    [return: MarshalAs(UnmanagedType.U1)]
+		    public bool IsOpen()
+		    {
+			    byte flag;
+			    if (this._bOpened != 0)
+			    {
+				    flag = 1;
+			    }
+			    else
+			    {
+				    flag = 0;
+			    }
+			    bool flag2 = (byte)flag != 0;
+			    return flag2;
+		    }
+
+		    [return: MarshalAs(UnmanagedType.U1)]
+		    public bool ReadData(byte[] buffer, uint offset, uint count, uint[] readedCount)
+		    {
+			    bool flag = this.ReadData(buffer, offset, count, readedCount, false);
+			    return flag;
+		    }
+
+		    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		    {
+			    if (disposing)
+			    {
+				    this.ReleaseNative();
+			    }
+		    }
+
+		    public void Dispose()
+		    {
+			    this.Dispose(true);
+			    GC.SuppressFinalize(this);
+            }
+        }
+}
