@@ -1,7 +1,6 @@
 namespace IOLib.Wrapper
 {
 	using PRT.IO;
-	using Microsoft.VisualC;
 	using System;
 	using System.Runtime;
 	using System.Runtime.InteropServices;
@@ -12,6 +11,12 @@ namespace IOLib.Wrapper
 		private unsafe PRT.IO.USBPort* _port;
 		private unsafe PRT.IO.USBPortSettings* _portSettings;
 		private int _bOpened;
+		public unsafe USBPort(string devicePath)
+		{
+			this._portSettings = NativeMethods.New<PRT.IO.USBPortSettings>();
+			this._port = NativeMethods.New<PRT.IO.USBPort>();
+			this._bOpened = NativeMethods.Open(this._port, this._portSettings->DevicePath, devicePath, -1);
+		}
 		/// <summary>
 		/// U1 marshals the result as one byte, so native callers get 1 or 0.
 		/// </summary>
@@ -57,6 +62,12 @@ namespace IOLib.Wrapper
 			return flag;
 		}
 
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool ReadData(byte[] buffer, uint offset, uint count, uint[] readedCount, [MarshalAs(UnmanagedType.U1)] bool readAll)
+		{
+			return this._bOpened != 0 && NativeMethods.Read(this._port, buffer, offset, count, readedCount, readAll);
+		}
+
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			if (disposing)
@@ -74,12 +85,27 @@ namespace IOLib.Wrapper
 			// object.
 			GC.SuppressFinalize(this);
 		}
+
+		private unsafe void ReleaseNative()
+		{
+			NativeMethods.Free(this._port, this._portSettings);
+			this._port = null;
+			this._portSettings = null;
+			this._bOpened = 0;
+		}
 	}
 	public partial class TCPIPPort : IDisposable
 	{
 		private unsafe PRT.IO.TCPIPPort* _port;
 		private unsafe PRT.IO.TCPIPPortSettings* _portSettings;
 		private int _bOpened;
+		public unsafe TCPIPPort(string host, int port)
+		{
+			this._portSettings = NativeMethods.New<PRT.IO.TCPIPPortSettings>();
+			this._port = NativeMethods.New<PRT.IO.TCPIPPort>();
+			this._portSettings->Port = port;
+			this._bOpened = NativeMethods.Open(this._port, this._portSettings->Host, host, port);
+		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool IsOpen()
 		{
@@ -103,6 +129,12 @@ namespace IOLib.Wrapper
 			return flag;
 		}
 
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool ReadData(byte[] buffer, uint offset, uint count, uint[] readedCount, [MarshalAs(UnmanagedType.U1)] bool readAll)
+		{
+			return this._bOpened != 0 && NativeMethods.Read(this._port, buffer, offset, count, readedCount, readAll);
+		}
+
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			if (disposing)
@@ -116,12 +148,26 @@ namespace IOLib.Wrapper
 			this.Dispose(true);
 			GC.SuppressFinalize(this);
 		}
+
+		private unsafe void ReleaseNative()
+		{
+			NativeMethods.Free(this._port, this._portSettings);
+			this._port = null;
+			this._portSettings = null;
+			this._bOpened = 0;
+		}
 	}
     public partial class LPTPort : IDisposable
     {
             private unsafe PRT.IO.LPTPort* _port;
 		    private unsafe PRT.IO.LPTPortSettings* _portSettings;
             private int _bOpened;
+		    public unsafe LPTPort(string portName)
+		    {
+			    this._portSettings = NativeMethods.New<PRT.IO.LPTPortSettings>();
+			    this._port = NativeMethods.New<PRT.IO.LPTPort>();
+			    this._bOpened = NativeMethods.Open(this._port, this._portSettings->PortName, portName, -1);
+		    }
 		    [return: MarshalAs(UnmanagedType.U1)]
 		    public bool IsOpen()
 		    {
@@ -145,6 +191,12 @@ namespace IOLib.Wrapper
 			    return flag;
 		    }
 
+		    [return: MarshalAs(UnmanagedType.U1)]
+		    public unsafe bool ReadData(byte[] buffer, uint offset, uint count, uint[] readedCount, [MarshalAs(UnmanagedType.U1)] bool readAll)
+		    {
+			    return this._bOpened != 0 && NativeMethods.Read(this._port, buffer, offset, count, readedCount, readAll);
+		    }
+
 		    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		    {
 			    if (disposing)
@@ -158,5 +210,13 @@ namespace IOLib.Wrapper
 			    this.Dispose(true);
 			    GC.SuppressFinalize(this);
             }
+
+		    private unsafe void ReleaseNative()
+		    {
+			    NativeMethods.Free(this._port, this._portSettings);
+			    this._port = null;
+			    this._portSettings = null;
+			    this._bOpened = 0;
+		    }
         }
 }
