@@ -33,8 +33,7 @@ namespace IOLib.Wrapper
 			{
 				flag = 0;
 			}
-			bool flag2 = flag != 0;
-			return flag2;
+			return flag != 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -50,8 +49,7 @@ namespace IOLib.Wrapper
 			{
 				flag = 0;
 			}
-			bool flag2 = flag != 0;
-			return flag2;
+			return flag != 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -118,8 +116,7 @@ namespace IOLib.Wrapper
 			{
 				flag = 0;
 			}
-			bool flag2 = (byte)flag != 0;
-			return flag2;
+			return flag != 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -180,8 +177,7 @@ namespace IOLib.Wrapper
 			    {
 				    flag = 0;
 			    }
-			    bool flag2 = (byte)flag != 0;
-			    return flag2;
+			    return flag != 0;
 		    }
 
 		    [return: MarshalAs(UnmanagedType.U1)]
