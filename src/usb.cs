@@ -56,8 +56,7 @@ namespace IOLib.Wrapper
 		public bool ReadData(byte[] buffer, uint offset, uint count, uint[] readedCount)
 		{
 			// The four-argument form always passes false as the fifth argument.
-			bool flag = this.ReadData(buffer, offset, count, readedCount, false);
-			return flag;
+			return this.ReadData(buffer, offset, count, readedCount, false);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -122,8 +121,7 @@ namespace IOLib.Wrapper
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool ReadData(byte[] buffer, uint offset, uint count, uint[] readedCount)
 		{
-			bool flag = this.ReadData(buffer, offset, count, readedCount, false);
-			return flag;
+			return this.ReadData(buffer, offset, count, readedCount, false);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -183,8 +181,7 @@ namespace IOLib.Wrapper
 		    [return: MarshalAs(UnmanagedType.U1)]
 		    public bool ReadData(byte[] buffer, uint offset, uint count, uint[] readedCount)
 		    {
-			    bool flag = this.ReadData(buffer, offset, count, readedCount, false);
-			    return flag;
+			    return this.ReadData(buffer, offset, count, readedCount, false);
 		    }
 
 		    [return: MarshalAs(UnmanagedType.U1)]
